@@ -57,6 +57,7 @@ namespace Tee_Notify_Fenvarex
             try
             {
                 var data = TeeWorker.GetCampaignData(urlBox.Text);
+                var now = DateTime.Now;
                 Manager.AddCampaign(new Manager.Campaign
                 {
                     URL = urlBox.Text,
@@ -65,8 +66,8 @@ namespace Tee_Notify_Fenvarex
                     Target = Convert.ToInt32(data["goal"]),
                     // Only the exact text "tipped" counts as goal reached, as in RecheckAll.
                     Tipped = data["tipped"] == "tipped",
-                    LastSale = DateTime.Now,
-                    LastChecked = DateTime.Now
+                    LastSale = now,
+                    LastChecked = now
                 });
             }
             catch (Exception ex)
