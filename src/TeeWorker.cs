@@ -95,14 +95,24 @@ namespace Tee_Notify_Fenvarex
             CampData = Manager.GetCampaigns();
             foreach (var camp in CampData)
             {
-                var updatedcamp = GetCampaignData(camp.URL);
+                int total, target;
+                bool tipped;
+                try
+                {
+                    var updatedcamp = GetCampaignData(camp.URL);
 
-                // If numberOrdered or goal is missing, the value is "" and Convert.ToInt32 throws,
-                // stopping the whole pass.
-                var total = Convert.ToInt32(updatedcamp["numberordered"]);
-                // Only the exact text "tipped" counts as goal reached.
-                bool tipped = updatedcamp["tipped"] == "tipped";
-                var target = Convert.ToInt32(updatedcamp["goal"]);
+                    // If numberOrdered or goal is missing, the value is "" and Convert.ToInt32 throws.
+                    total = Convert.ToInt32(updatedcamp["numberordered"]);
+                    // Only the exact text "tipped" counts as goal reached.
+                    tipped = updatedcamp["tipped"] == "tipped";
+                    target = Convert.ToInt32(updatedcamp["goal"]);
+                }
+                catch (Exception)
+                {
+                    // A page that can't be read is skipped and its campaign left as it was, so the
+                    // rest are still checked.
+                    continue;
+                }
 
                 // Changed is reset on each pass, so it only reflects the latest check.
                 camp.Changed = false;
@@ -132,7 +142,7 @@ namespace Tee_Notify_Fenvarex
                 Manager.ModifyCampaign(camp);
             }
 
-            // Raised once, after every campaign has been saved, on the thread that called
+            // Raised once, after every readable campaign has been saved, on the thread that called
             // RecheckAll.
             if (FinishedChecking != null) FinishedChecking();
         }

@@ -90,6 +90,8 @@ namespace Tee_Notify_Fenvarex.Tests
             var before = new DateTime(2026, 1, 1);
             var changing = Page("Changing", 12, 50, "not tipped");
             var steady = Page("Steady", 5, 20, "not tipped");
+            // A page without the campaign data is skipped and left as it was; the rest are still checked.
+            Manager.AddCampaign(new Manager.Campaign { URL = Page("Broken", "no campaign here"), Title = "Broken", Total = 1, Target = 2, LastSale = before, LastChecked = before });
             Manager.AddCampaign(new Manager.Campaign { URL = changing, Title = "Changing", Total = 12, Target = 50, LastSale = before, LastChecked = before });
             Manager.AddCampaign(new Manager.Campaign { URL = steady, Title = "Steady", Total = 5, Target = 20, LastSale = before, LastChecked = before });
             Page("Changing", 30, 60, "tipped");
@@ -100,10 +102,11 @@ namespace Tee_Notify_Fenvarex.Tests
             worker.RecheckAll();
 
             var after = Manager.GetCampaigns();
-            Assert.Equal((30, 60, true, true), (after[0].Total, after[0].Target, after[0].Tipped, after[0].Changed));
-            Assert.True(after[0].LastSale > before);
-            Assert.Equal((5, 20, false, false, before), (after[1].Total, after[1].Target, after[1].Tipped, after[1].Changed, after[1].LastSale));
-            Assert.True(after[1].LastChecked > before);
+            Assert.Equal((1, 2, true, before, before), (after[0].Total, after[0].Target, after[0].Changed, after[0].LastSale, after[0].LastChecked));
+            Assert.Equal((30, 60, true, true), (after[1].Total, after[1].Target, after[1].Tipped, after[1].Changed));
+            Assert.True(after[1].LastSale > before);
+            Assert.Equal((5, 20, false, false, before), (after[2].Total, after[2].Target, after[2].Tipped, after[2].Changed, after[2].LastSale));
+            Assert.True(after[2].LastChecked > before);
             Assert.Equal(1, finished);
         }
     }
