@@ -73,11 +73,7 @@ namespace Tee_Notify_Fenvarex
                     {
                         while (reader.Read())
                         {
-                            // This object is replaced on the next line, so only the row read by
-                            // GetCampaign is kept.
-                            var camp = new Campaign();
-                            camp = GetCampaign(reader);
-                            result.Add(camp);
+                            result.Add(GetCampaign(reader));
                         }
                     }
                 }
