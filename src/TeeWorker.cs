@@ -71,13 +71,13 @@ namespace Tee_Notify_Fenvarex
         /// entry wins. An entry is used only if it splits into exactly two parts on ":", otherwise
         /// it is skipped. If nothing matches, the result is "".
         /// </summary>
-        private static string GetDataVal(string[] datapoints, string var)
+        private static string GetDataVal(string[] datapoints, string name)
         {
             string result = "";
 
             foreach (var val in datapoints)
             {
-                if (val.Contains(var))
+                if (val.Contains(name))
                 {
                     var strings = val.Split(new[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
                     if (strings.Count() == 2)
